@@ -214,11 +214,11 @@ internal static class MapToggles
 
 	/// <summary>
 	/// Bounding box of the toggle in space-parent coordinates, including everything which is visible: the button
-	/// images, the label and the gamepad hint that is shown next to it.
+	/// images and the label, but not the gamepad hint that is shown next to it.
 	/// </summary>
 	private static Rect VisualBounds(RectTransform target, RectTransform space)
 	{
-		// Gamepad hints are excluded from the bounds even though the summary mentions them.
+		// The clones lose their gamepad hint, so the hint must not set the spacing between them.
 		HashSet<Transform> hidden = new();
 		foreach (UIGamePad gamePad in target.GetComponentsInChildren<UIGamePad>(true))
 		{
