@@ -100,7 +100,7 @@ internal static class MapToggles
 	private const float Gap = 4f;
 
 	private static Toggle s_source;
-	private static Toggle s_mapToggle;
+	private static Toggle s_sharedMapToggle;
 	private static Toggle s_sharedPinsToggle;
 	private static Toggle s_ownPinsToggle;
 
@@ -125,7 +125,7 @@ internal static class MapToggles
 		// the setters below skip the null ones.
 		try
 		{
-			s_mapToggle = CloneToggle(s_source, "HFMP_SharedMap", HideFriendMapPingsPlugin.ShowSharedMap.Value,
+			s_sharedMapToggle = CloneToggle(s_source, "HFMP_SharedMap", HideFriendMapPingsPlugin.ShowSharedMap.Value,
 				isOn => HideFriendMapPingsPlugin.ShowSharedMap.Value = isOn);
 			s_sharedPinsToggle = CloneToggle(s_source, "HFMP_SharedPins", HideFriendMapPingsPlugin.ShowSharedPins.Value,
 				isOn => HideFriendMapPingsPlugin.ShowSharedPins.Value = isOn);
@@ -161,14 +161,14 @@ internal static class MapToggles
 		// Checkboxes stacked vertically next to the "Public position" checkbox.
 		float step = bounds.height + Gap;
 		Vector2 origin = source.anchoredPosition + HideFriendMapPingsPlugin.TogglesOffset.Value;
-		SetPosition(s_mapToggle, origin + new Vector2(0f, step));
+		SetPosition(s_sharedMapToggle, origin + new Vector2(0f, step));
 		SetPosition(s_sharedPinsToggle, origin + new Vector2(0f, step * 2f));
 		SetPosition(s_ownPinsToggle, origin + new Vector2(0f, step * 3f));
 	}
 
 	internal static void RefreshTexts()
 	{
-		SetText(s_mapToggle, "$hfmp_shared_map");
+		SetText(s_sharedMapToggle, "$hfmp_shared_map");
 		SetText(s_sharedPinsToggle, "$hfmp_shared_pins");
 		SetText(s_ownPinsToggle, "$hfmp_own_pins");
 	}
@@ -179,7 +179,7 @@ internal static class MapToggles
 	/// </summary>
 	internal static void OnSettingsChanged()
 	{
-		SetIsOn(s_mapToggle, HideFriendMapPingsPlugin.ShowSharedMap.Value);
+		SetIsOn(s_sharedMapToggle, HideFriendMapPingsPlugin.ShowSharedMap.Value);
 		SetIsOn(s_sharedPinsToggle, HideFriendMapPingsPlugin.ShowSharedPins.Value);
 		SetIsOn(s_ownPinsToggle, HideFriendMapPingsPlugin.ShowOwnPins.Value);
 		if (Minimap.instance != null)
